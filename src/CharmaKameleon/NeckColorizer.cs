@@ -117,6 +117,7 @@ public class NeckColorizer : MonoBehaviour
                 if (string.Equals(Variants[i].Name, forcedName, StringComparison.OrdinalIgnoreCase))
                 {
                     forced = Variants[i];
+                    zdo.Set(KeyVariant, i + 1);
                     found = true;
                     break;
                 }

@@ -72,7 +72,7 @@ public class Plugin : BaseUnityPlugin
         NeckColorConfig.DebugLog = Config.Bind("Neck Colors", "DebugLog", false,
             "Log the roll result and which materials were recoloured.");
 
-        HarmonyLib.Harmony.CreateAndPatchAll(typeof(Plugin).Assembly);
+        new HarmonyLib.Harmony(GUID).PatchAll(typeof(Plugin).Assembly);
 
         PrefabManager.OnVanillaPrefabsAvailable += MakeNecksTameable;
     }

@@ -1,0 +1,8 @@
+using BepInEx.Configuration;
+
+namespace CharmaKameleon;
+
+public static class NeckConfig
+{
+    public static ConfigEntry<string>? TargetPrefab;
+}
