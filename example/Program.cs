@@ -31,9 +31,10 @@ Host.Frame(0f, cubs);
 string[] names = { "", "Ember", "Ash", "Copper", "natural" };
 foreach (var cub in cubs)
 {
-    int code = cub.GetComponent<ZNetView>().GetZDO().GetInt("neck_variant");
+    ZDO zdo = cub.GetComponent<ZNetView>().GetZDO();
+    int code = zdo.GetInt("neck_variant");
     var hide = cub.GetComponent<Renderer>().materials[0];
-    Console.WriteLine($"Cub {cub.GetComponent<ZNetView>().GetZDO().m_uid.ID}: neck_variant={code} ({names[code]}) " +
+    Console.WriteLine($"Cub {zdo.m_uid.ID}: neck_variant={code} ({names[code]}) " +
         $"hide pixel={((Texture2D)hide.mainTexture).GetPixels32()[0]} color={hide.color}");
 }
 
