@@ -68,7 +68,7 @@ public class NeckColorizer : MonoBehaviour
         double growTime = NeckBabySizer.GrowTime?.Value ?? 1800f;
         if (growTime < 1d) growTime = 1d;
         TimeSpan elapsed = ZNet.instance.GetTime() - new DateTime(startTicks);
-        bool stillATwin = elapsed.TotalSeconds < growTime;
+        bool stillACub = elapsed.TotalSeconds < growTime;
 
         bool reset = NeckColorConfig.ResetColors != null && NeckColorConfig.ResetColors.Value;
         int stored = 0;
@@ -82,24 +82,24 @@ public class NeckColorizer : MonoBehaviour
             }
         }
 
-        Variant? forced = null;
+        Variant? chosen = null;
 
         if (stored == NaturalCode)
         {
-            forced = null;
+            chosen = null;
         }
         else if (stored > 0)
         {
-            forced = Variants[stored - 1];
+            chosen = Variants[stored - 1];
         }
         else
         {
-            if (!stillATwin) { Finish(); return; }
+            if (!stillACub) { Finish(); return; }
 
             int pick = RollVariant();
             if (pick >= 0)
             {
-                forced = Variants[pick];
+                chosen = Variants[pick];
                 zdo.Set(KeyVariant, pick + 1);
             }
             else
@@ -116,7 +116,7 @@ public class NeckColorizer : MonoBehaviour
             {
                 if (string.Equals(Variants[i].Name, forcedName, StringComparison.OrdinalIgnoreCase))
                 {
-                    forced = Variants[i];
+                    chosen = Variants[i];
                     zdo.Set(KeyVariant, i + 1);
                     found = true;
                     break;
@@ -125,7 +125,7 @@ public class NeckColorizer : MonoBehaviour
             if (!found) Log($"ForceVariant '{forcedName}' is not one of Ember/Ash/Copper; rolling normally.");
         }
 
-        if (forced.HasValue) ApplyColor(forced.Value);
+        if (chosen.HasValue) ApplyColor(chosen.Value);
 
         Finish();
     }
@@ -143,12 +143,12 @@ public class NeckColorizer : MonoBehaviour
         if (zdo == null) return -1;
 
         ZDOID uid = zdo.m_uid;
-        ulong u64 = (ulong)uid.UserID;
+        ulong userId = (ulong)uid.UserID;
         ulong id = uid.ID;
 
         uint h = 0x9E3779B9u;
-        h = Mix(h ^ (uint)u64);
-        h = Mix(h ^ (uint)(u64 >> 32));
+        h = Mix(h ^ (uint)userId);
+        h = Mix(h ^ (uint)(userId >> 32));
         h = Mix(h ^ (uint)id);
         h = Mix(h ^ (uint)(id >> 32));
 
