@@ -108,7 +108,7 @@ public class NeckColorizer : MonoBehaviour
             }
         }
 
-        string forcedName = ((NeckColorConfig.ForceVariant != null ? (NeckColorConfig.ForceVariant.Value ?? string.Empty) : string.Empty).Trim());
+        string forcedName = (NeckColorConfig.ForceVariant != null ? (NeckColorConfig.ForceVariant.Value ?? string.Empty) : string.Empty).Trim();
         if (forcedName.Length > 0)
         {
             bool found = false;
@@ -139,7 +139,7 @@ public class NeckColorizer : MonoBehaviour
     private double Roll()
     {
         ZNetView? nview = GetComponent<ZNetView>();
-        ZDO zdo = nview != null ? nview.GetZDO() : null!;
+        ZDO? zdo = nview != null ? nview.GetZDO() : null;
         if (zdo == null) return -1;
 
         ZDOID uid = zdo.m_uid;
@@ -191,7 +191,7 @@ public class NeckColorizer : MonoBehaviour
     {
         Renderer[] renderers = GetComponentsInChildren<Renderer>(true);
         bool tintEyes = NeckColorConfig.TintEyes == null || NeckColorConfig.TintEyes.Value;
-        string mode = (NeckColorConfig.TintMode != null ? (NeckColorConfig.TintMode.Value ?? "Texture") : "Texture");
+        string mode = NeckColorConfig.TintMode != null ? (NeckColorConfig.TintMode.Value ?? "Texture") : "Texture";
 
         int remapped = 0, tinted = 0, skipped = 0, failed = 0;
 

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using BepInEx;
 using BepInEx.Configuration;
 using Jotunn.Managers;
@@ -87,7 +88,7 @@ public class Plugin : BaseUnityPlugin
         try
         {
             var prefabs = PrefabManager.Cache.GetPrefabs(typeof(GameObject));
-            var matches = new System.Collections.Generic.List<string>();
+            var matches = new List<string>();
             if (prefabs != null)
             {
                 foreach (var entry in prefabs)
@@ -100,7 +101,7 @@ public class Plugin : BaseUnityPlugin
                 }
             }
             matches.Sort(StringComparer.OrdinalIgnoreCase);
-            return matches.Count > 0 ? string.Join(", ", matches.ToArray()) : "(none found)";
+            return matches.Count > 0 ? string.Join(", ", matches) : "(none found)";
         }
         catch (Exception ex)
         {
@@ -114,11 +115,10 @@ public class Plugin : BaseUnityPlugin
         GameObject? neck = null;
         string? usedPrefab = null;
 
-        System.Collections.Generic.List<string> candidates =
-            new System.Collections.Generic.List<string>();
-        string? configured = (NeckConfig.TargetPrefab != null
+        List<string> candidates = new List<string>();
+        string? configured = NeckConfig.TargetPrefab != null
             ? NeckConfig.TargetPrefab.Value
-            : null);
+            : null;
         if (!string.IsNullOrWhiteSpace(configured))
         {
             candidates.Add(configured.Trim());
@@ -148,7 +148,7 @@ public class Plugin : BaseUnityPlugin
 
         if (neck == null)
         {
-            Logger.LogWarning($"No tameable neck prefab found. Tried: {string.Join(", ", candidates.ToArray())}.");
+            Logger.LogWarning($"No tameable neck prefab found. Tried: {string.Join(", ", candidates)}.");
             Logger.LogWarning($"Vanilla prefabs containing 'neck': {DescribePrefabsMatching("neck")}");
             Logger.LogWarning("Set TargetPrefab in the CharmaKameleon config to the correct prefab name.");
             return;
@@ -166,7 +166,7 @@ public class Plugin : BaseUnityPlugin
             return;
         }
 
-        neckAI.m_consumeItems = new System.Collections.Generic.List<ItemDrop>(wolfAI.m_consumeItems);
+        neckAI.m_consumeItems = new List<ItemDrop>(wolfAI.m_consumeItems);
         neckAI.m_consumeRange = wolfAI.m_consumeRange;
         neckAI.m_consumeSearchRange = wolfAI.m_consumeSearchRange;
         neckAI.m_consumeSearchInterval = wolfAI.m_consumeSearchInterval;
@@ -188,7 +188,7 @@ public class Plugin : BaseUnityPlugin
         neckTameable.m_tamedEffect = wolfTameable.m_tamedEffect;
         neckTameable.m_sootheEffect = wolfTameable.m_sootheEffect;
         neckTameable.m_petEffect = wolfTameable.m_petEffect;
-        neckTameable.m_randomStartingName = new System.Collections.Generic.List<string>(wolfTameable.m_randomStartingName);
+        neckTameable.m_randomStartingName = new List<string>(wolfTameable.m_randomStartingName);
 
         var wolfProc = donor.GetComponent<Procreation>();
         var neckProc = neck.GetComponent<Procreation>();
