@@ -18,8 +18,8 @@ internal static class Procreate_DebugPatch
         ZNetView nview = __instance.GetComponent<ZNetView>();
         if (nview == null || !nview.IsValid()) return;
 
-        GameObject prefab = ZNetScene.instance != null ? ZNetScene.instance.GetPrefab(nview.GetZDO().GetPrefab()) : null;
-        string prefabName = prefab != null ? prefab.name : null;
+        GameObject? prefab = ZNetScene.instance != null ? ZNetScene.instance.GetPrefab(nview.GetZDO().GetPrefab()) : null;
+        string? prefabName = prefab != null ? prefab.name : null;
         if (string.IsNullOrEmpty(Breeding.TargetPrefabName) || prefabName != Breeding.TargetPrefabName) return;
 
         Tameable tameable = __instance.GetComponent<Tameable>();
